@@ -48,6 +48,7 @@ namespace TransAes256Bit
         public static string EncryptWords(string words, bool noCheckFlg)
         {
             if (words == null || "".Equals(words)) { return words; }
+            if (!noCheckFlg) { DateCheck(words); }
 
             AesCryptoServiceProvider aesProvider = new AesCryptoServiceProvider();
             aesProvider.KeySize = 256;              // AESの鍵長を256bit指定 初期値：256bit

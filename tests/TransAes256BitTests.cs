@@ -37,6 +37,22 @@ namespace TransAes256Bit.Tests
         }
 
         [Fact]
+        public void EncryptChecksThatTheWordsEndInADate()
+        {
+            foreach (string words in new[] { "password1", "pass20261399" })
+            {
+                string output = Run("/a", words);
+
+                Assert.StartsWith("Message: 末尾8文字は日付を設定してください。" + Environment.NewLine, output);
+                Assert.Contains("StackTrace: ", output);
+            }
+            foreach (string words in new[] { "abc", "pass20270101" })
+            {
+                Assert.Equal(words + Environment.NewLine, Run("/r", Run("/a", words).TrimEnd()));
+            }
+        }
+
+        [Fact]
         public void WrongArgumentsPrintTheUsageLine()
         {
             Assert.Equal(Usage + Environment.NewLine, Run());
