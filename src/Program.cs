@@ -50,7 +50,7 @@ namespace TransAes256Bit
             if (words == null || "".Equals(words)) { return words; }
             if (!noCheckFlg) { DateCheck(words); }
 
-            AesCryptoServiceProvider aesProvider = new AesCryptoServiceProvider();
+            using AesCryptoServiceProvider aesProvider = new AesCryptoServiceProvider();
             aesProvider.KeySize = 256;              // AESの鍵長を256bit指定 初期値：256bit
             aesProvider.BlockSize = 128;            // AESのブロックサイズは128bit 初期値：128bit
 
@@ -62,7 +62,8 @@ namespace TransAes256Bit
             byte[] plainText = Encoding.GetEncoding("shift_jis").GetBytes(words);
 
             //文字列をバイト配列を暗号化する
-            byte[] cipherText = aesProvider.CreateEncryptor().TransformFinalBlock(plainText, 0, plainText.Length);
+            using ICryptoTransform encryptor = aesProvider.CreateEncryptor();
+            byte[] cipherText = encryptor.TransformFinalBlock(plainText, 0, plainText.Length);
 
             //暗号化されたバイト配列をBase64文字列に変換する
             string sbuf = Convert.ToBase64String(cipherText);
@@ -80,7 +81,7 @@ namespace TransAes256Bit
         {
             if (words == null || "".Equals(words)) { return words; }
 
-            AesCryptoServiceProvider aesProvider = new AesCryptoServiceProvider();
+            using AesCryptoServiceProvider aesProvider = new AesCryptoServiceProvider();
             aesProvider.KeySize = 256;              // AESの鍵長を256bit指定 初期値：256bit
             aesProvider.BlockSize = 128;            // AESのブロックサイズは128bit 初期値：128bit
 
@@ -101,7 +102,8 @@ namespace TransAes256Bit
 
             // 復号化
             byte[] cipherText = Convert.FromBase64String(data);
-            byte[] plainText = aesProvider.CreateDecryptor().TransformFinalBlock(cipherText, 0, cipherText.Length);
+            using ICryptoTransform decryptor = aesProvider.CreateDecryptor();
+            byte[] plainText = decryptor.TransformFinalBlock(cipherText, 0, cipherText.Length);
             return Encoding.GetEncoding("shift_jis").GetString(plainText);
         }
 
