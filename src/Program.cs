@@ -116,7 +116,7 @@ namespace TransAes256Bit
 
             try
             {
-                DateTime dt = DateTime.Parse(date);
+                DateTime.Parse(date);
             }
             catch (FormatException ex)
             {
